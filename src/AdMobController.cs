@@ -72,7 +72,7 @@ public class AdHandler
 
 			AssemblyName assemblyName = new AssemblyName(Assembly.GetExecutingAssembly().FullName);
 
-			UriBuilder b = new UriBuilder("https://ads.example/ads");
+			UriBuilder b = new UriBuilder(Environment.GetEnvironmentVariable("ADS_URL") ?? "https://ads.example/ads");
 			b.Query = "age=" + alter.ToString() + "&name=" + HttpUtility.UrlEncode(assemblyName.Name) + "&mkt=" + info.Name + "&os=android";
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(b.Uri);
 

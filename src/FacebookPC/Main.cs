@@ -136,7 +136,6 @@ namespace FacebookPC
 					if(keyCode == Keycode.Back && history.Count>1) {
 							navigatingBack = true;
 							Load_Site(history[history.Count-2]);
-							history.RemoveAt(history.Count-1);
 							return true;
 					}
 					return base.OnKeyDown(keyCode, e);
