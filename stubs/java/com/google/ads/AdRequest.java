@@ -1,0 +1,4 @@
+// Stand-in for the AdMob SDK's ad request, an ad service that is not rebuilt.
+package com.google.ads;
+
+public class AdRequest {}
