@@ -46,8 +46,6 @@ public class AdTests : IDisposable
 		return AppTests.Start(url + "/ads");
 	}
 
-	static View Ad (Device d) => d.Activity.FindViewById<View>(Resource.Id._ad);
-
 	[Theory]
 	[InlineData(null)]
 	[InlineData("<AdMob show='true'>\n<publisherId>pub-1</publisherId>\n</AdMob>\n")]
@@ -76,12 +74,12 @@ public class AdTests : IDisposable
 		Assert.Contains("3 ImageView visible image=5 bytes", d.Next());
 		d.Do("click 3");
 		Assert.Equal(url + "/link", AppTests.Browser(d).Url);
-		Assert.Equal(ViewStates.Gone, Ad(d).Visibility);
+		Assert.Equal(ViewStates.Gone, AppTests.Ad(d).Visibility);
 
 		d = Start("<Banner show='true' target='task' hideAfter='false'>\n<imageUrl>{0}/banner.png</imageUrl>\n<linkUrl>{0}/link</linkUrl>\n</Banner>\n");
 		d.Next();
 		Assert.Contains($"started android.intent.action.VIEW data={url}/link", d.Do("click 3"));
-		Assert.Equal(ViewStates.Visible, Ad(d).Visibility);
+		Assert.Equal(ViewStates.Visible, AppTests.Ad(d).Visibility);
 	}
 
 	[Fact]

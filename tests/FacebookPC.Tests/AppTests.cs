@@ -20,6 +20,8 @@ public class AppTests
 
 	internal static WebView Browser (Device d) => d.Activity.FindViewById<WebView>(Resource.Id._browser);
 
+	internal static View Ad (Device d) => d.Activity.FindViewById<View>(Resource.Id._ad);
+
 	[Fact]
 	public void StartShowsTheTouchSiteInTheWebView () {
 		var d = Start();
@@ -63,8 +65,8 @@ public class AppTests
 	public void LandscapeHidesTheAdBar () {
 		var d = Start();
 		d.Do("landscape");
-		Assert.Equal(ViewStates.Gone, d.Activity.FindViewById<View>(Resource.Id._ad).Visibility);
+		Assert.Equal(ViewStates.Gone, Ad(d).Visibility);
 		d.Do("portrait");
-		Assert.Equal(ViewStates.Visible, d.Activity.FindViewById<View>(Resource.Id._ad).Visibility);
+		Assert.Equal(ViewStates.Visible, Ad(d).Visibility);
 	}
 }
