@@ -56,6 +56,7 @@ public class AdHandler
 				firstStart = Convert.ToDateTime( sr.ReadLine() );
 				sr.Close();
 			} catch {
+				if (sr != null) sr.Close();
 				StreamWriter sw = new StreamWriter (new IsolatedStorageFileStream ("firstStart", FileMode.Create, isoStore) );
 				firstStart = DateTime.Now;
 				sw.WriteLine(firstStart);
@@ -132,11 +133,14 @@ public class AdHandler
 							continue;
 						}
 						
+						URL url = new URL(imageUri.ToString());
+						System.IO.Stream imageStream = url.OpenStream();
+						var bmp = BitmapFactory.DecodeStream(imageStream);
+						imageStream.Close();
+
 						context.RunOnUiThread(() => {
 								ImageView banner = new ImageView(context);
 
-								URL url = new URL(imageUri.ToString());
-								var bmp = BitmapFactory.DecodeStream(url.OpenStream());
 								var banner_image = new BitmapDrawable(bmp);
 								banner.SetImageDrawable(banner_image);
 								
@@ -164,6 +168,7 @@ public class AdHandler
 							continue;
 						}
 
+						string adUrl = browserUri.ToString();
 						context.RunOnUiThread(() =>
 						{
 							UnscrollableWebView bw = new UnscrollableWebView(context);
@@ -172,7 +177,7 @@ public class AdHandler
 							bw.HorizontalScrollBarEnabled = false;
 							bw.VerticalScrollBarEnabled = false;
 							ad.AddView(bw);
-							bw.LoadUrl(browserUri.ToString());
+							bw.LoadUrl(adUrl);
 							bw.LayoutParameters.Height = height;
 						});
 					}

@@ -39,7 +39,7 @@ public class Norbevo
 		
 		
 		public static bool isEmail (string text) {
-				return Regex.IsMatch(text, "\\w+([-+.']\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*");
+				return Regex.IsMatch(text, "^\\w+([-+.']\\w+)*@\\w+([-.]\\w+)*\\.\\w+([-.]\\w+)*$");
 		}
 		
 		public static bool isTelefon (string text) {
@@ -60,9 +60,9 @@ public class Norbevo
 				
 				try {
 						sr = new StreamReader( new IsolatedStorageFileStream(filename, FileMode.Open, isoStore) );
-						string content = sr.ReadLine();
+						string content = sr.ReadToEnd();
 						sr.Close();
-						return content;
+						return content.EndsWith(Environment.NewLine) ? content.Remove(content.Length - Environment.NewLine.Length) : content;
 				} catch {
 						return defContent;
 				}

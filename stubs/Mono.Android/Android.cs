@@ -158,6 +158,8 @@ namespace Android.Content.Res
 namespace Android.OS
 {
 	public class Bundle {}
+
+	public class NetworkOnMainThreadException : Exception {}
 }
 
 namespace Android.Net
@@ -437,8 +439,10 @@ namespace Java.Net
 		readonly string url;
 		public URL (string url) => this.url = url;
 
-		// a real HTTP GET
+		// a real HTTP GET; as on Android, not on the UI thread
 		public Stream OpenStream () {
+			if (System.Threading.Thread.CurrentThread == Android.Device.Current.UiThread)
+				throw new Android.OS.NetworkOnMainThreadException();
 			try {
 				return new MemoryStream(new System.Net.Http.HttpClient().GetByteArrayAsync(url).Result);
 			} catch (AggregateException e) {

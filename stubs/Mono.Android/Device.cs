@@ -27,6 +27,7 @@ namespace Android
 		public bool Stopped;
 		internal readonly BlockingCollection<Action> Ui = new();
 		internal string Dir;
+		internal Thread UiThread;
 		Type r;
 		Menu menu;
 		Orientation orientation = Orientation.Portrait;
@@ -49,7 +50,7 @@ namespace Android
 
 		public static Device Launch (string app) {
 			var asm = Assembly.LoadFrom(app);
-			var d = Current = new Device { Dir = Path.GetDirectoryName(Path.GetFullPath(app)), r = asm.GetTypes().First(t => t.Name == "Resource") };
+			var d = Current = new Device { Dir = Path.GetDirectoryName(Path.GetFullPath(app)), UiThread = Thread.CurrentThread, r = asm.GetTypes().First(t => t.Name == "Resource") };
 			d.Activity = (Activity)Activator.CreateInstance(asm.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true));
 			d.Activity.Create();
 			return d;
